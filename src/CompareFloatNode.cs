@@ -44,6 +44,14 @@ namespace WorldBuilder.Nodes
         }
 
         /// <summary>
+        /// Rebuild from a saved entry; the operator symbol is the entry's extra-data string.
+        /// </summary>
+        public CompareFloatNode(NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry) : base(nodeTree, nodeFileEntry.Identity)
+        {
+            MakeIO(nodeFileEntry.Identity, nodeFile.StringList[nodeFileEntry.ExtraDataStringId], nodeFileEntry.Inputs[0].Identity, nodeFileEntry.Inputs[0].ConnectionGuid, nodeFileEntry.Inputs[1].Identity, nodeFileEntry.Inputs[1].ConnectionGuid, nodeFileEntry.Inputs[2].Identity, nodeFileEntry.Inputs[2].ConnectionGuid, nodeFileEntry.Outputs[0].Identity, nodeFileEntry.Outputs[0].ConnectionGuid, nodeFileEntry.Outputs[1].Identity, nodeFileEntry.Outputs[1].ConnectionGuid);
+        }
+
+        /// <summary>
         /// Port order is flow, x, y in Inputs and flow, result in Outputs; index-based loading
         /// elsewhere in these files depends on that order.
         /// </summary>

@@ -51,6 +51,14 @@ namespace WorldBuilder.Nodes
             MakeIO(nodeInstanceGuid, ">", Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID);
         }
 
+        /// <summary>
+        /// Rebuild from a saved entry; the operation is the entry's extra-data string.
+        /// </summary>
+        public MathFunction1Node(NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry) : base(nodeTree, nodeFileEntry.Identity)
+        {
+            MakeIO(nodeFileEntry.Identity, nodeFile.StringList[nodeFileEntry.ExtraDataStringId], nodeFileEntry.Inputs[0].Identity, nodeFileEntry.Inputs[0].ConnectionGuid, nodeFileEntry.Inputs[1].Identity, nodeFileEntry.Inputs[1].ConnectionGuid, nodeFileEntry.Outputs[0].Identity, nodeFileEntry.Outputs[0].ConnectionGuid, nodeFileEntry.Outputs[1].Identity, nodeFileEntry.Outputs[1].ConnectionGuid);
+        }
+
         private void MakeIO(Guid nodeInstanceGuid, string operation, Guid flowInputId, Guid flowInputRef, Guid aInputId, Guid aInputRef, Guid flowOutputId, Guid flowOutputRef, Guid floatOutputId, Guid floatOutputRef){
             m_Operation = operation;
             // Flow

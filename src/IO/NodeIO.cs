@@ -54,9 +54,9 @@ namespace WorldBuilder.Nodes.IO
             Type = varType;
             m_NodeTree = nodeTree;
             m_DisplayName = displayName;
-            // Exec inputs cache the owner's Run method. If the owning node is not yet in the tree,
+            // Flow inputs cache the owner's Run method. If the owning node is not yet in the tree,
             // RunAction stays null and is resolved later in ExcuteRunAction.
-            if (varType == NodeFactory.VarType.Exec)
+            if (varType == NodeFactory.VarType.Flow)
             {
                 var node = nodeTree.FindNode(ownerGuid);
                 if (node != null)

@@ -26,13 +26,13 @@ namespace WorldBuilder.Nodes.IO
         /// </summary>
         public string StringValue { get => GetStringValue(); set => m_StringValue = value; }
 
-        public StringOutput(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<string> getValue, bool canEditValue = false) : base(nodeTree, ownerGuid, outputGuid, "String", NodeFactory.VarType.String)
+        public StringOutput(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<string> getValue, bool isLiteral = false) : base(nodeTree, ownerGuid, outputGuid, "String", NodeFactory.VarType.String)
         {
             // A null getter selects the internal lookup, which prefers a linked input and only
             // then the stored value.
             if (getValue != null) GetStringValue = getValue;
             else GetStringValue = InternalGetStringValue;
-            m_CanEditValue = canEditValue;
+            m_CanEditValue = isLiteral;
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace WorldBuilder.Nodes.IO
         /// The null display name is passed on to the base, so this port has no label text of its
         /// own.
         /// </summary>
-        public IntOutput(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<int> getValue, bool canEdit = false) : base(nodeTree, ownerGuid, outputGuid, null, canEdit)
+        public IntOutput(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<int> getValue, bool isLiteral = false) : base(nodeTree, ownerGuid, outputGuid, null, isLiteral)
         {
             if (getValue != null) GetIntValue = getValue;
             else GetIntValue = InternalGetIntValue;
@@ -164,7 +164,7 @@ namespace WorldBuilder.Nodes.IO
             return m_Vector2Value;
         }
 
-        public Vector2Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector2> getValue, bool canEdit = false) : base(nodeTree, ownerGuid, outputGuid, null, canEdit)
+        public Vector2Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector2> getValue, bool isLiteral = false) : base(nodeTree, ownerGuid, outputGuid, null, isLiteral)
         {
             if (getValue != null) GetVector2Value = getValue;
             else GetVector2Value = InternalGetVector2Value;
@@ -200,7 +200,7 @@ namespace WorldBuilder.Nodes.IO
             return m_Vector3Value;
         }
 
-        public Vector3Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector3> getValue = null, bool canEdit = false) : base(nodeTree, ownerGuid, outputGuid, null, canEdit)
+        public Vector3Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector3> getValue = null, bool isLiteral = false) : base(nodeTree, ownerGuid, outputGuid, null, isLiteral)
         {
             if (getValue != null) GetVector3Value = getValue;
             else GetVector3Value = InternalGetVector3Value;
@@ -236,7 +236,7 @@ namespace WorldBuilder.Nodes.IO
             return m_Vector4Value;
         }
 
-        public Vector4Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector4> getValue = null, bool canEdit = false) : base(nodeTree, ownerGuid, outputGuid, null, canEdit)
+        public Vector4Output(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, Func<Vector4> getValue = null, bool isLiteral = false) : base(nodeTree, ownerGuid, outputGuid, null, isLiteral)
         {
             if (getValue != null) GetVector4Value = getValue;
             else GetVector4Value = InternalGetVector4Value;

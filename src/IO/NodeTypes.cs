@@ -5,4 +5,7 @@ using WorldBuilder.Nodes;
 using WorldBuilder.Nodes.IO;
 namespace WorldBuilder.Nodes.IO
 {
+    public static class IOBase { }
 }
+namespace WorldBuilder.Logging { }
+namespace WorldBuilder.Runtime.Data { }
