@@ -87,7 +87,7 @@ namespace WorldBuilder.Nodes
             // With no connected next input the flow simply ends here.
             InputBase nextInput = FindNextRunInput();
             if ( nextInput != null )
-                nextInput.RunAction.Invoke();
+                nextInput.ExcuteRunAction();
         }
     }
 }

@@ -92,6 +92,7 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
         //Flow
         m_SetPositionFlowIn = new InputBase(NodeTree, ownerId, flowPosInputId, "Set Position", WorldBuilder.Nodes.NodeFactory.VarType.Flow, SYMBOL_FLOW);
         m_SetPositionFlowIn.OutputReference = flowPosInpufRef;
+        m_SetPositionFlowIn.RunAction = ChangePosition;
         Inputs.Add(m_SetPositionFlowIn);
 
         //Float
@@ -190,6 +191,17 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
         audioData.Stop();
 
 
+    }
+
+    private void ChangePosition()
+    {
+        var audioData = GetAudioData();
+
+        // ChangePosition never calls Run, so nothing after "Set Position" runs.
+        if (audioData == null)
+            return;
+
+        audioData.ChangePosition(m_PositionFloatIn.GetFloat());
     }
 
     AudioData GetAudioData()

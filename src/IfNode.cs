@@ -76,14 +76,14 @@ namespace WorldBuilder.Nodes
                 InputBase trueOutputInput = NodeTree.Inputs[m_IfTrueOutput.InputReference];
 
                 if ( trueOutputInput != null )
-                    trueOutputInput.RunAction.Invoke();
+                    trueOutputInput.ExcuteRunAction();
             }
             else if ( result == false && m_IfFalseOutput.InputReference != NodeTree.INVALID_GUID )
             {
                 InputBase falseOutputInput = NodeTree.Inputs[m_IfFalseOutput.InputReference];
 
                 if ( falseOutputInput != null )
-                    falseOutputInput.RunAction.Invoke();
+                    falseOutputInput.ExcuteRunAction();
             }
         }
     }

@@ -132,8 +132,8 @@ namespace WorldBuilder.Nodes
                     break;                
 
                 case "deg sin":
-                     // "deg" cases convert the argument to radians first: deg sin of 30 is
-                     // sin(0.5236), which is 0.5.
+                     // deg sin, cos and tan convert the argument to radians first: deg sin of 30
+                     // is sin(0.5236), which is 0.5. The deg inverses give their angle in degrees.
                      m_Result = Mathf.Sin(aVal * Mathf.Deg2Rad); // radians
                     break;                
 
@@ -146,15 +146,15 @@ namespace WorldBuilder.Nodes
                     break;                
 
                 case "deg asin":
-                    m_Result = Mathf.Asin(aVal * Mathf.Deg2Rad); // radians
+                    m_Result = Mathf.Asin(aVal) * Mathf.Rad2Deg; // degrees
                     break;                
 
                 case "deg acos":
-                     m_Result = Mathf.Acos(aVal * Mathf.Deg2Rad); // radians
+                     m_Result = Mathf.Acos(aVal) * Mathf.Rad2Deg; // degrees
                     break;                
 
                 case "deg atan":
-                    m_Result = Mathf.Atan(aVal * Mathf.Deg2Rad); // radians
+                    m_Result = Mathf.Atan(aVal) * Mathf.Rad2Deg; // degrees
                     break;              
 
                 case "deg to rad":

@@ -65,6 +65,7 @@ namespace WorldBuilder.Nodes
                 VarType.Flow,
                 SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
+            flowInput.RunAction = RunAction;
             Inputs.Add(flowInput);
 
             m_ScalarFloat = new InputBase(
@@ -110,6 +111,16 @@ namespace WorldBuilder.Nodes
             m_Vector3Output.InputReference = Vector3OutRef;
             m_Vector3Output.DisplayName = "result";
             Outputs.Add(m_Vector3Output);
+        }
+
+        public void RunAction()
+        {
+            float scalar = m_ScalarFloat.GetFloat();
+            var vector = m_Vector3.GetVector3();
+            // For example, x = 2 and (1,2,3) give (2,4,6).
+            m_Result = scalar * vector;
+
+            Run();
         }
     }
 }

@@ -208,7 +208,7 @@ namespace WorldBuilder.Nodes
             var output = FindOutput(task.OutputGuid);
 
             InputBase input = NodeTree.FindInput(output.InputReference);
-            input?.RunAction.Invoke();
+            input?.ExcuteRunAction();
         }
     }
 }

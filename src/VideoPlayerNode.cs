@@ -85,7 +85,7 @@ public class VideoPlayerNode : WorldBuilder.Nodes.NodeBase
         m_SetTimeFlowIn = new InputBase(NodeTree, ownerId, flowPosInputId, "Set Time", WorldBuilder.Nodes.NodeFactory.VarType.Flow, SYMBOL_FLOW);
         m_SetTimeFlowIn.OutputReference = flowTimeInpufRef;
         m_SetTimeFlowIn.RunAction = ChangeTime;
-        // Unlike the audio node, "Set Time" is wired and seeks using the "Time" input.
+        // "Set Time" seeks using the "Time" input.
         Inputs.Add(m_SetTimeFlowIn);
 
         //Float

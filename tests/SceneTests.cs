@@ -34,5 +34,24 @@ namespace WorldBuilder.Nodes.Tests
 
             Assert.Equal(2.5f.ToString(), text.Text);
         }
+
+        [Fact]
+        public void AudioSetPositionMovesThePlayingClip()
+        {
+            var graph = new Graph();
+            var speaker = Graph.NewObject("speaker");
+            var source = speaker.AddComponent<AudioSource>();
+            speaker.AddComponent<AudioData>().SetAsset(Guid.NewGuid());
+            var player = graph.Add("Audio Player", 5, 2);
+            graph.Update(player, 0);
+            graph.Update(player, 2);
+            graph.Wire(graph.Float(12.5f), 0, player, 3);
+            graph.Wire(graph.SceneObject(speaker), 1, player, 4);
+
+            graph.Load().Frames(1);
+
+            Assert.True(source.isPlaying);
+            Assert.Equal(12.5f, source.time);
+        }
     }
 }
