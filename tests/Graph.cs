@@ -81,43 +81,27 @@ namespace WorldBuilder.Nodes.Tests
             return update;
         }
 
-        public NodeFileEntry Float(float value)
+        /// <summary>
+        /// A literal node whose value the file keeps in the table under its output's Guid.
+        /// </summary>
+        public NodeFileEntry Literal<T>(string className, Dictionary<Guid, T> table, T value)
         {
-            var entry = Add("Literal Float", 0, 1);
-            File.FloatList[entry.Outputs[0].Identity] = value;
+            var entry = Add(className, 0, 1, varMode: NodeBase.VarMode.literal);
+            table[entry.Outputs[0].Identity] = value;
             return entry;
         }
 
-        public NodeFileEntry Vector3(Vector3 value)
-        {
-            var entry = Add("Literal Vector3", 0, 1, varMode: NodeBase.VarMode.literal);
-            File.Vector3List[entry.Outputs[0].Identity] = value;
-            return entry;
-        }
-
-        public NodeFileEntry Vector4(Vector4 value)
-        {
-            var entry = Add("Literal Vector4", 0, 1, varMode: NodeBase.VarMode.literal);
-            File.Vector4List[entry.Outputs[0].Identity] = value;
-            return entry;
-        }
-
-        public NodeFileEntry Bool(bool value)
-        {
-            var entry = Add("Literal Boolean", 0, 1);
-            File.BoolList[entry.Outputs[0].Identity] = value;
-            return entry;
-        }
-
-        public NodeFileEntry Text(string value)
-        {
-            var entry = Add("Literal Text", 0, 1, varMode: NodeBase.VarMode.literal);
-            File.StringList[entry.Outputs[0].Identity] = value;
-            return entry;
-        }
+        public NodeFileEntry Float(float value) => Literal("Literal Float", File.FloatList, value);
+        public NodeFileEntry Vector2(Vector2 value) => Literal("Literal Vector2", File.Vector2List, value);
+        public NodeFileEntry Vector3(Vector3 value) => Literal("Literal Vector3", File.Vector3List, value);
+        public NodeFileEntry Vector4(Vector4 value) => Literal("Literal Vector4", File.Vector4List, value);
+        public NodeFileEntry Color(Color value) => Literal("Literal Color", File.Vector4List, (Vector4)value);
+        public NodeFileEntry Number(int value) => Literal("Literal Number", File.IntList, value);
+        public NodeFileEntry Bool(bool value) => Literal("Literal Boolean", File.BoolList, value);
+        public NodeFileEntry Text(string value) => Literal("Literal Text", File.StringList, value);
 
         /// <summary>
-        /// A getter Scene Object node for the object.
+        /// A Scene Object node for the object, a getter unless told otherwise.
         /// </summary>
         public NodeFileEntry SceneObject(GameObject gameObject, NodeBase.VarMode varMode = NodeBase.VarMode.getter)
         {
@@ -163,6 +147,7 @@ namespace WorldBuilder.Nodes.Tests
         public bool BoolOf(NodeFileEntry entry, int index) => ((BoolOutput)Output(entry, index)).BoolValue;
         public Vector3 Vector3Of(NodeFileEntry entry, int index) => ((Vector3Output)Output(entry, index)).Vector3Value;
         public Vector4 Vector4Of(NodeFileEntry entry, int index) => ((Vector4Output)Output(entry, index)).Vector4Value;
+        public NodeBase Node(NodeFileEntry entry) => Tree.FindNode(entry.Identity);
         public string[] LogLines => Log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
     }
 }

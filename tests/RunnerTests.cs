@@ -93,5 +93,50 @@ namespace WorldBuilder.Nodes.Tests
             Assert.Contains(unknown.ClassGuid.ToString(), graph.LogLines[0]);
             Assert.Equal("still here", graph.LogLines[1]);
         }
+
+        [Fact]
+        public void CreateNodeGivesNullAndLeavesTheTreeForAnUnknownClassOrAFailingLoad()
+        {
+            var graph = new Graph();
+            var tree = new NodeTree(graph);
+            var unknown = graph.Add("Group", 0, 0);
+            unknown.ClassGuid = Guid.NewGuid();
+            var broken = graph.Add("Debug", 0, 0);
+
+            Assert.Null(tree.NodeFactory.CreateNode(tree, graph, graph.File, unknown));
+            Assert.Null(tree.NodeFactory.CreateNode(tree, graph, graph.File, broken));
+            Assert.Empty(tree.NodeList);
+            Assert.StartsWith("cannot create node of class " + broken.ClassGuid, graph.LogLines[0]);
+        }
+
+        [Fact]
+        public void CompileIOThrowsOnARepeatedConnectorGuid()
+        {
+            var graph = new Graph();
+            var first = graph.Add("Update", 0, 2);
+            var second = graph.Add("Update", 0, 2);
+            second.Outputs[1].Identity = first.Outputs[1].Identity;
+
+            Assert.Throws<ArgumentException>(() => graph.Load());
+        }
+
+        [Fact]
+        public void DestroyNodeClearsItsLinksAtBothEndsAndLeavesTheTree()
+        {
+            var graph = new Graph();
+            var debug = graph.Add("Debug", 2, 1);
+            var update = graph.Update(debug);
+            var text = graph.Text("gone");
+            graph.Wire(text, 0, debug, 1);
+            graph.Load();
+
+            graph.Node(debug).DestroyNode();
+            graph.Frames(1);
+
+            Assert.Null(graph.Node(debug));
+            Assert.Equal(NodeTree.INVALID_GUID, graph.Output(update, 0).InputReference);
+            Assert.Equal(NodeTree.INVALID_GUID, graph.Output(text, 0).InputReference);
+            Assert.Empty(graph.LogLines);
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using UnityEngine;
+using WorldBuilder.Core.Components;
+using WorldBuilder.Nodes.IO;
 using WorldBuilder.Signals;
 using Xunit;
 
@@ -18,9 +20,7 @@ namespace WorldBuilder.Nodes.Tests
 
             var setter = graph.Add("Int Signal", 2, 2, signalGuid.ToString());
             graph.Update(setter);
-            var number = graph.Add("Literal Number", 0, 1, varMode: NodeBase.VarMode.literal);
-            graph.File.IntList[number.Outputs[0].Identity] = 5;
-            graph.Wire(number, 0, setter, 1);
+            graph.Wire(graph.Number(5), 0, setter, 1);
 
             var changed = graph.Add("Int Signal Event", 0, 3, signalGuid.ToString());
             var logOld = graph.Add("Debug", 2, 1);
@@ -34,6 +34,53 @@ namespace WorldBuilder.Nodes.Tests
 
             Assert.Equal(5, signal.Value);
             Assert.Equal(new[] { "2", "5" }, graph.LogLines);
+        }
+
+        [Fact]
+        public void ObjectSignalTakesTheWiredObjectAndItsEventGivesTheNewOne()
+        {
+            var graph = new Graph();
+            var lamp = Graph.NewObject("lamp");
+            var signal = new ObjectSignal();
+            var signalGuid = Guid.NewGuid();
+            SignalsManager.Instance.Register(signalGuid, signal);
+            var setter = graph.Add("Object Signal", 2, 2, signalGuid.ToString());
+            graph.Update(setter);
+            graph.Wire(graph.SceneObject(lamp), 1, setter, 1);
+            var changed = graph.Add("Object Signal Event", 0, 3, signalGuid.ToString());
+            var debug = graph.Add("Debug", 2, 1);
+            graph.Wire(changed, 0, debug, 0);
+            graph.Wire(changed, 2, debug, 1);
+
+            graph.Load().Frames(1);
+
+            Assert.Equal(lamp.GetComponent<ObjectIdentifierData>().ObjectGuid, signal.Value);
+            Assert.Equal(new[] { "lamp" }, graph.LogLines);
+        }
+
+        [Fact]
+        public void LiteralsGiveTheValuesSavedInTheFile()
+        {
+            var graph = new Graph();
+            var number = graph.Float(1.5f);
+            var vector2 = graph.Vector2(new Vector2(1, 2));
+            var vector3 = graph.Vector3(new Vector3(1, 2, 3));
+            var vector4 = graph.Vector4(new Vector4(1, 2, 3, 4));
+            var integer = graph.Number(7);
+            var flag = graph.Bool(true);
+            var text = graph.Text("words");
+            var colour = graph.Color(new Color(0.5f, 0.25f, 0, 1));
+
+            graph.Load();
+
+            Assert.Equal(1.5f, graph.FloatOf(number, 0));
+            Assert.Equal(new Vector2(1, 2), ((Vector2Output)graph.Output(vector2, 0)).Vector2Value);
+            Assert.Equal(new Vector3(1, 2, 3), graph.Vector3Of(vector3, 0));
+            Assert.Equal(new Vector4(1, 2, 3, 4), graph.Vector4Of(vector4, 0));
+            Assert.Equal(7, ((IntOutput)graph.Output(integer, 0)).IntValue);
+            Assert.True(graph.BoolOf(flag, 0));
+            Assert.Equal("words", ((StringOutput)graph.Output(text, 0)).StringValue);
+            Assert.Equal(new Color(0.5f, 0.25f, 0, 1), ((ColorOutput)graph.Output(colour, 0)).ColorValue);
         }
     }
 }
