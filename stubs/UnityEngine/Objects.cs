@@ -61,8 +61,7 @@ namespace UnityEngine
 
   public enum Space
   {
-    World,
-    Self
+    World
   }
 
   /// <summary>
@@ -77,12 +76,11 @@ namespace UnityEngine
     public Quaternion localRotation { get => rotation; set => rotation = value; }
 
     /// <summary>
-    /// Turns the object by angle degrees about axis, taken in world or in its own space.
+    /// Turns the object by angle degrees about a world axis through its own position.
     /// </summary>
     public void Rotate(Vector3 axis, float angle, Space relativeTo)
     {
-      var turn = Quaternion.AngleAxis(angle, axis);
-      rotation = relativeTo == Space.World ? turn * rotation : rotation * turn;
+      rotation = Quaternion.AngleAxis(angle, axis) * rotation;
     }
 
     /// <summary>
