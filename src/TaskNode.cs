@@ -112,8 +112,7 @@ namespace WorldBuilder.Nodes
 
         /// <summary>
         /// Marks the current task done and moves to the first open task in list order; when all are
-        /// done, every flag is cleared and the search runs again, so the list loops back to the
-        /// first task.
+        /// done, every flag is cleared and the list loops back to the first task.
         /// </summary>
         public void SetNextTask()
         {
@@ -141,9 +140,7 @@ namespace WorldBuilder.Nodes
                 t.Done = false;
             }
 
-            // This second call always finds the first task open, so the recursion goes one level
-            // deep.
-            SetNextTask();
+            m_TaskDescription.CurrentTask = m_TaskDescription.TaskList[0].TaskName;
         }
 
         public void SetCurrentTask(int index)

@@ -120,18 +120,38 @@ namespace WorldBuilder.Nodes.Tests
             Assert.Equal(new[] { "a", "done", "b", "a", "done" }, graph.LogLines);
         }
 
+        /// <summary>
+        /// Each task logs its name, then reaches a Complete Task set to go to the next task, and
+        /// after it a Debug node logs "done".
+        /// </summary>
+        static string TasksWithNext(int frames, params string[] names)
+        {
+            var graph = new Graph();
+            var tasks = Tasks(graph, out var logs, names);
+            foreach (var log in logs)
+            {
+                var next = graph.Add("Complete Task", 2, 1, "{\"NextIsChecked\":true}");
+                graph.Wire(log, 0, next, 0);
+                graph.Wire(tasks, 0, next, 1);
+                graph.Wire(next, 0, Debug(graph, "done"), 0);
+            }
+            graph.Load().Frames(frames);
+            return string.Join(" ", graph.LogLines);
+        }
+
         [Fact]
-        public void TaskOrderWrapsMatchesNamesWithoutCaseAndIgnoresUnknownChoices()
+        public void CompleteTaskNextLoopsBackToTheFirstTaskEveryRound()
+        {
+            Assert.Equal("a done b done c done a done b done c done a done b done", TasksWithNext(8, "a", "b", "c"));
+            Assert.Equal("only done only done only done", TasksWithNext(3, "only"));
+        }
+
+        [Fact]
+        public void TaskNamesMatchWithoutCaseAndUnknownChoicesAreIgnored()
         {
             var graph = new Graph();
             var entry = Tasks(graph, out _, "a", "b", "c");
             var tasks = (TaskNode)graph.Load().Node(entry);
-
-            tasks.SetNextTask();
-            tasks.SetNextTask();
-            Assert.Equal("c", tasks.GetTaskDescription.CurrentTask);
-            tasks.SetNextTask();
-            Assert.Equal("a", tasks.GetTaskDescription.CurrentTask);
 
             tasks.SetCurrentTask("B");
             tasks.SetCurrentTask("unknown");
