@@ -20,11 +20,10 @@ var world = JsonConvert.DeserializeObject<World>(File.ReadAllText(args[0]));
 var objects = new List<GameObject>();
 foreach (var worldObject in world.Objects)
     objects.Add(worldObject.Build());
-var signals = new List<(WorldSignal, Func<object>)>();
 foreach (var worldSignal in world.Signals)
-    signals.Add((worldSignal, worldSignal.Register()));
+    worldSignal.Register();
 
-var host = new Host();
+var host = new Host(world.Signals);
 host.Load(args[1]);
 int frames = int.Parse(args[2], CultureInfo.InvariantCulture);
 Time.deltaTime = float.Parse(args[3], CultureInfo.InvariantCulture);
@@ -33,8 +32,8 @@ for (int frame = 0; frame < frames; frame++)
 
 foreach (var gameObject in objects)
     Console.WriteLine(World.Describe(gameObject));
-foreach (var (worldSignal, value) in signals)
-    Console.WriteLine($"signal {worldSignal.Guid} {worldSignal.Type}: {value()}");
+foreach (var worldSignal in world.Signals)
+    Console.WriteLine($"signal {worldSignal.Guid} {worldSignal.Type}: {worldSignal.Read()}");
 
 /// <summary>
 /// The program that loads the plug-in: it runs one graph at a time and, when sent to another
@@ -44,6 +43,12 @@ class Host : IReferenceProvider, IHopper
 {
     string m_GraphPath;
     LogicRunner m_Runner;
+    List<WorldSignal> m_Signals;
+
+    public Host(List<WorldSignal> signals)
+    {
+        m_Signals = signals;
+    }
 
     public IHopper HopperReference => this;
 
@@ -56,11 +61,14 @@ class Host : IReferenceProvider, IHopper
     }
 
     /// <summary>
-    /// The path is taken relative to the current graph file.
+    /// The path is taken relative to the current graph file. The graph that is left behind keeps
+    /// its event nodes on the old signals, so each signal is registered anew with its value.
     /// </summary>
     public void ChangeLocation(string locationPath)
     {
         Console.WriteLine($"change location: {locationPath}");
+        foreach (var worldSignal in m_Signals)
+            worldSignal.Register();
         Load(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(m_GraphPath)), locationPath));
     }
 
@@ -167,9 +175,15 @@ class WorldSignal
     public JToken Value;
 
     /// <summary>
-    /// Registers the signal with its first value and gives back a reader of its value.
+    /// Reads the value of the signal registered last.
     /// </summary>
-    public Func<object> Register() => Type switch
+    public Func<object> Read;
+
+    /// <summary>
+    /// Registers a new signal under the Guid, with the first value or, when registered before,
+    /// the value it has reached.
+    /// </summary>
+    public void Register() => Read = Type switch
     {
         "Bool" => Register(new BoolSignal()),
         "Int" => Register(new IntSignal()),
@@ -181,7 +195,7 @@ class WorldSignal
 
     Func<object> Register<T>(Signal<T> signal)
     {
-        signal.ChangeValue(Value.ToObject<T>());
+        signal.ChangeValue(Read == null ? Value.ToObject<T>() : (T)Read());
         SignalsManager.Instance.Register(Guid, signal);
         return () => signal.Value;
     }
