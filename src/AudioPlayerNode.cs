@@ -21,7 +21,7 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
 
     /// <summary>
     /// Set by the first Play that reaches an AudioData; later Play pulses only pass flow on and do
-    /// not restart the clip.
+    /// not restart the clip, until Stop clears it.
     /// </summary>
     private bool m_WasPlayed;
     /// <summary>
@@ -35,8 +35,8 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
     {
         VariableMode = WorldBuilder.Nodes.NodeBase.VarMode.getter;
 
-        // A fresh node gets new ids for all seven pins with no connections, and an empty asset
-        // guid so MakeIO can take the asset from the object.
+        // A fresh node gets new ids for all seven pins with no connections, and the asset of the
+        // given object, or an empty guid so MakeIO can take the asset from the wired object.
         MakeIO(nodeInstanceGuid, Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
@@ -44,7 +44,7 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
-            Guid.Empty.ToString());
+            ObjectManager.Instance.GetObjectIdentifierData(gameObjectId)?.gameObject.GetComponent<AudioData>()?.AssetGuid ?? Guid.Empty.ToString());
     }
 
     public AudioPlayerNode(WorldBuilder.Nodes.NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry) : base(nodeTree, nodeFileEntry.Identity)
@@ -189,7 +189,7 @@ public class AudioPlayerNode : WorldBuilder.Nodes.NodeBase
             return;
 
         audioData.Stop();
-
+        m_WasPlayed = false;
 
     }
 

@@ -22,9 +22,9 @@ namespace WorldBuilder.Nodes
     public BoolNode(NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry)
       : base(nodeTree, nodeFileEntry.Identity)
     {
-      // From a file the mode is always literal, which makes the node a getter without an input. So
-      // only the output slot and the stored value are read.
-      VariableMode = VarMode.literal;
+      // The saved mode decides which slots are read: a getter's output and stored value, a
+      // setter's input.
+      VariableMode = nodeFileEntry.VarMode;
       MakeIO(nodeFileEntry.Identity, IsGetter ? nodeFile.BoolList[nodeFileEntry.Outputs[0].Identity] : false,
         IsSetter ? nodeFileEntry.Inputs[0].Identity : Guid.Empty, IsSetter ? nodeFileEntry.Inputs[0].ConnectionGuid : Guid.Empty,
         IsGetter ? nodeFileEntry.Outputs[0].Identity : Guid.Empty, IsGetter ? nodeFileEntry.Outputs[0].ConnectionGuid : Guid.Empty);

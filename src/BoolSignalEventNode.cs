@@ -13,6 +13,7 @@ namespace WorldBuilder.Nodes
     BoolOutput m_NewValueOutput;
 
     System.Guid m_VarGuid;
+    BoolSignal m_BoolSignal; // Kept so DestroyNode takes the handler off the same signal.
     bool m_OldValue;  // Grabbed from callback.
     bool m_NewValue;  // Grabbed from callback.
 
@@ -62,12 +63,11 @@ namespace WorldBuilder.Nodes
       Outputs.Add(m_NewValueOutput);
 
       // Grab the varables guid. Add callback to be informed of changes.
-      BoolSignal boolSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as BoolSignal;
-      if (boolSignal != null)
+      m_BoolSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as BoolSignal;
+      if (m_BoolSignal != null)
       {
-        // The handler is registered and never removed here, so the signal keeps this node alive
-        // and keeps calling it after DestroyNode.
-        boolSignal.OnValueChanged += OnValueChanged;
+        // The handler stays on the signal until DestroyNode takes it off.
+        m_BoolSignal.OnValueChanged += OnValueChanged;
       }
       else
       {
@@ -98,6 +98,16 @@ namespace WorldBuilder.Nodes
     bool GetNewValue()
     {
       return m_NewValue;
+    }
+
+    /// <summary>
+    /// The handler comes off the signal too, so a deleted node no longer runs its flow.
+    /// </summary>
+    public override void DestroyNode()
+    {
+      if (m_BoolSignal != null)
+        m_BoolSignal.OnValueChanged -= OnValueChanged;
+      base.DestroyNode();
     }
   }
 }

@@ -30,9 +30,8 @@ namespace WorldBuilder.Nodes
         public FloatNode(NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry)
             : base(nodeTree, nodeFileEntry.Identity)
         {
-            // The mode is forced to literal before MakeIO, so the IsGetter and IsSetter checks
-            // below see literal mode rather than whatever mode was saved.
-            VariableMode = VarMode.literal;
+            // The saved mode is set before MakeIO, so the IsGetter and IsSetter checks below see it.
+            VariableMode = nodeFileEntry.VarMode;
             // The value, ids and links are read only for the ports the mode creates; ports the
             // mode leaves out get INVALID_GUID and a value of 0.
             MakeIO( nodeFileEntry.Identity, IsGetter ? nodeFile.FloatList[nodeFileEntry.Outputs[0].Identity] : 0.0f,

@@ -17,6 +17,7 @@ namespace WorldBuilder.Nodes
         private FloatOutput m_NewValueOutput;
 
         private System.Guid m_VarGuid;
+        private FloatSignal m_FloatSignal; // Kept so DestroyNode takes the handler off the same signal.
 
         private float m_OldValue;
         private float m_NewValue;
@@ -77,12 +78,11 @@ namespace WorldBuilder.Nodes
 
             // The handler is only subscribed if the signal exists at build time; if the lookup
             // fails, the node never fires.
-            FloatSignal floatSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as FloatSignal;
-            if (floatSignal != null)
+            m_FloatSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as FloatSignal;
+            if (m_FloatSignal != null)
             {
-                // Nothing in this class unsubscribes, so the signal keeps a reference to this
-                // node.
-                floatSignal.OnValueChanged += OnValueChanged;
+                // The signal keeps a reference to this node until DestroyNode unsubscribes.
+                m_FloatSignal.OnValueChanged += OnValueChanged;
             }
             else
             {
@@ -113,6 +113,16 @@ namespace WorldBuilder.Nodes
             m_OldValue = oldValue;
             m_NewValue = newValue;
             RunAction();
+        }
+
+        /// <summary>
+        /// The handler comes off the signal too, so a deleted node no longer runs its flow.
+        /// </summary>
+        public override void DestroyNode()
+        {
+            if (m_FloatSignal != null)
+                m_FloatSignal.OnValueChanged -= OnValueChanged;
+            base.DestroyNode();
         }
     }
 }

@@ -14,6 +14,10 @@ namespace WorldBuilder.Nodes
     {
         // Fields
         private Guid m_GameObjectId;
+        // The transform and visibility the outputs read; RunAction replaces them when it switches
+        // to another object.
+        private Transform m_Transform;
+        private VisibilityData m_VisibilityData;
 
         private OutputBase m_FlowOutput;
         private GameObjectOutput m_GameObjectOutput;
@@ -117,12 +121,10 @@ namespace WorldBuilder.Nodes
 
             // Logic
             GameObject go = ObjectManager.Instance.GetObjectIdentifierData(gameObjectId).gameObject;
-            // The transform is captured once, so the transform getters keep reading this object
-            // even after RunAction switches m_GameObjectId to another object.
-            Transform t = (go != null) ? go.transform : null;
+            m_Transform = (go != null) ? go.transform : null;
             // Unlike the line above, this line and the title line dereference go without a null
             // check.
-            VisibilityData visibilityData = go.GetComponent<VisibilityData>();
+            m_VisibilityData = go.GetComponent<VisibilityData>();
 
             // Title
             Title = go.name;
@@ -136,27 +138,27 @@ namespace WorldBuilder.Nodes
             m_GameObjectOutput.InputReference = goOutRef;
 
             // Position output
-            m_PositionOutput = new Vector3Output(NodeTree, nodeInstanceGuid, posOutId, ()=> { return t.position; }, false);
+            m_PositionOutput = new Vector3Output(NodeTree, nodeInstanceGuid, posOutId, ()=> { return m_Transform.position; }, false);
             m_PositionOutput.InputReference = posOutRef;
 
             // Rotation output
-            m_RotationOutput = new Vector4Output(NodeTree, nodeInstanceGuid, rotOutId, () => { return new Vector4(t.rotation.x, t.rotation.y, t.rotation.z, t.rotation.w); }, false);
+            m_RotationOutput = new Vector4Output(NodeTree, nodeInstanceGuid, rotOutId, () => { return new Vector4(m_Transform.rotation.x, m_Transform.rotation.y, m_Transform.rotation.z, m_Transform.rotation.w); }, false);
             m_RotationOutput.InputReference = rotOutRef;
 
             // Scale output
-            m_ScaleOutput = new Vector3Output(NodeTree, nodeInstanceGuid, scaleOutId, () => { return t.localScale; }, false);
+            m_ScaleOutput = new Vector3Output(NodeTree, nodeInstanceGuid, scaleOutId, () => { return m_Transform.localScale; }, false);
             m_ScaleOutput.InputReference = scaleOutRef;
 
             // Local position output
-            m_LocalPositionOutput = new Vector3Output(NodeTree, nodeInstanceGuid, localPosId, () => { return t.localPosition; }, false);
+            m_LocalPositionOutput = new Vector3Output(NodeTree, nodeInstanceGuid, localPosId, () => { return m_Transform.localPosition; }, false);
             m_LocalPositionOutput.InputReference = localPosRef;
 
             // Local rotation output
-            m_LocalRotationOutput = new Vector4Output(NodeTree, nodeInstanceGuid, localRotId, () => { return new Vector4(t.localRotation.x, t.localRotation.y, t.localRotation.z, t.localRotation.w); }, false);
+            m_LocalRotationOutput = new Vector4Output(NodeTree, nodeInstanceGuid, localRotId, () => { return new Vector4(m_Transform.localRotation.x, m_Transform.localRotation.y, m_Transform.localRotation.z, m_Transform.localRotation.w); }, false);
             m_LocalRotationOutput.InputReference = localRotRef;
 
             // Visibility output
-            m_VisiblityOutput = new BoolOutput(NodeTree, nodeInstanceGuid, visibilityId, ()=> { return visibilityData.IsVisible; }, false);
+            m_VisiblityOutput = new BoolOutput(NodeTree, nodeInstanceGuid, visibilityId, ()=> { return m_VisibilityData.IsVisible; }, false);
             m_VisiblityOutput.InputReference = visibilityRef;
 
             // Display names
@@ -249,6 +251,8 @@ namespace WorldBuilder.Nodes
                     m_GameObjectId = goOutput.GameObjectValue;
                     go = ObjectManager.Instance.GetObjectIdentifierData(m_GameObjectId).gameObject;
                     Title = go.name;
+                    m_Transform = go.transform;
+                    m_VisibilityData = go.GetComponent<VisibilityData>();
                 }
 
                 if (m_PositionInput.HasValidConnection() == true)

@@ -24,6 +24,7 @@ namespace WorldBuilder.Nodes
         IntOutput m_NewValueOutput;
 
         Guid m_VarGuid; // The Guid corresponding to the variable on the backside in data
+        IntSignal m_IntSignal; // Kept so DestroyNode takes the handler off the same signal.
         /// <summary>
         /// Both stay 0 until the first change arrives, so reading the outputs earlier yields 0.
         /// </summary>
@@ -99,11 +100,11 @@ namespace WorldBuilder.Nodes
             Outputs.Add(m_NewValueOutput);
             
             // Subscribing here means every node built, including on each load, adds a handler;
-            // nothing shown removes it.
-            IntSignal intSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as IntSignal;
-            if (intSignal != null)
+            // DestroyNode removes it.
+            m_IntSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as IntSignal;
+            if (m_IntSignal != null)
             {
-                intSignal.OnValueChanged += OnValueChanged;
+                m_IntSignal.OnValueChanged += OnValueChanged;
             }
             else
             {
@@ -139,5 +140,14 @@ namespace WorldBuilder.Nodes
             RunAction();
         }
 
+        /// <summary>
+        /// The handler comes off the signal too, so a deleted node no longer runs its flow.
+        /// </summary>
+        public override void DestroyNode()
+        {
+            if (m_IntSignal != null)
+                m_IntSignal.OnValueChanged -= OnValueChanged;
+            base.DestroyNode();
+        }
     }
 }

@@ -122,7 +122,7 @@ namespace WorldBuilder.Nodes
         currNodeList.Remove(NodeInstanceGuid);
     }
 
-    public void DestroyNode()
+    public virtual void DestroyNode()
     {
       // Clean up the connections.
       DisconnectInputs();
@@ -134,27 +134,28 @@ namespace WorldBuilder.Nodes
     {
       foreach (InputBase a_Input in Inputs)
       {
-        // Unconnected connectors are skipped, so they stay in the tree's Inputs and Outputs maps.
+        // Every connector leaves the tree's Inputs and Outputs maps; only connected ones clear the
+        // other end.
+        NodeTree.Inputs.Remove(a_Input.InputGuid);
         if (a_Input.OutputReference == NodeTree.INVALID_GUID)
           continue;
 
         OutputBase output = NodeTree.FindOutput(a_Input.OutputReference);
         if (output != null)
           output.InputReference = NodeTree.INVALID_GUID;
-        NodeTree.Inputs.Remove(a_Input.InputGuid);
       }
     }
     protected void DisconnectOutputs()
     {
       foreach (OutputBase an_Output in Outputs)
       {
+        NodeTree.Outputs.Remove(an_Output.OutputGuid);
         if (an_Output.InputReference == NodeTree.INVALID_GUID)
           continue;
 
         InputBase input = NodeTree.FindInput(an_Output.InputReference);
         if (input != null)
           input.OutputReference = NodeTree.INVALID_GUID;
-        NodeTree.Outputs.Remove(an_Output.OutputGuid);
       }
     }
 

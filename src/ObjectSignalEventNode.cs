@@ -19,6 +19,7 @@ namespace WorldBuilder.Nodes
         GameObjectOutput m_NewValueOutput;
 
         Guid m_VarGuid; // The Guid corresponding to the variable on the backside in data
+        ObjectSignal m_ObjectSignal; // Kept so DestroyNode takes the handler off the same signal.
 
         Guid m_OldValue = NodeTree.INVALID_GUID;
         Guid m_NewValue = NodeTree.INVALID_GUID;
@@ -76,10 +77,10 @@ namespace WorldBuilder.Nodes
             m_NewValueOutput.DisplayName = "New Value";
             Outputs.Add(m_NewValueOutput);
 
-            ObjectSignal objectSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as ObjectSignal;
-            if (objectSignal != null)
+            m_ObjectSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as ObjectSignal;
+            if (m_ObjectSignal != null)
             {
-                objectSignal.OnValueChanged += OnValueChanged;
+                m_ObjectSignal.OnValueChanged += OnValueChanged;
             }
             else
             {
@@ -112,6 +113,16 @@ namespace WorldBuilder.Nodes
             m_NewValue = newValue;
 
             RunAction();
+        }
+
+        /// <summary>
+        /// The handler comes off the signal too, so a deleted node no longer runs its flow.
+        /// </summary>
+        public override void DestroyNode()
+        {
+            if (m_ObjectSignal != null)
+                m_ObjectSignal.OnValueChanged -= OnValueChanged;
+            base.DestroyNode();
         }
     }
 }

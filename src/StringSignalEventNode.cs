@@ -25,6 +25,7 @@ namespace WorldBuilder.Nodes
 
 
         Guid m_VarGuid; // The Guid corresponding to the variable on the backside in data
+        StringSignal m_StringSignal; // Kept so DestroyNode takes the handler off the same signal.
         
         /// <summary>
         /// Both are empty until the first change, so outputs read before any event return an empty
@@ -100,11 +101,11 @@ namespace WorldBuilder.Nodes
             m_NewValueOutput.DisplayName = "New Value";
             Outputs.Add(m_NewValueOutput);
             
-            // Each built node adds its own handler to the signal; no removal is shown.
-            StringSignal StringSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as StringSignal;
-            if (StringSignal != null)
+            // Each built node adds its own handler to the signal; DestroyNode removes it.
+            m_StringSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as StringSignal;
+            if (m_StringSignal != null)
             {
-                StringSignal.OnValueChanged += OnValueChanged;
+                m_StringSignal.OnValueChanged += OnValueChanged;
             }
             else
             {
@@ -135,6 +136,16 @@ namespace WorldBuilder.Nodes
             m_NewValue = newValue;
             
             RunAction();
+        }
+
+        /// <summary>
+        /// The handler comes off the signal too, so a deleted node no longer runs its flow.
+        /// </summary>
+        public override void DestroyNode()
+        {
+            if (m_StringSignal != null)
+                m_StringSignal.OnValueChanged -= OnValueChanged;
+            base.DestroyNode();
         }
     }
 }

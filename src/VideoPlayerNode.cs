@@ -40,7 +40,7 @@ public class VideoPlayerNode : WorldBuilder.Nodes.NodeBase
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
             Guid.NewGuid(), WorldBuilder.Nodes.NodeTree.INVALID_GUID,
-            Guid.Empty.ToString());
+            ObjectManager.Instance.GetObjectIdentifierData(gameObjectId)?.gameObject.GetComponent<VideoScreenData>()?.AssetGuid ?? Guid.Empty.ToString());
     }
 
     public VideoPlayerNode(WorldBuilder.Nodes.NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry) : base(nodeTree, nodeFileEntry.Identity)
@@ -155,7 +155,7 @@ public class VideoPlayerNode : WorldBuilder.Nodes.NodeBase
         var videoPlayer = GetVideoData();
 
         // Flow passes on even when there is no object or the video has already started once; only
-        // the first Play sets the asset and starts it.
+        // the first Play, and the first after a Stop, sets the asset and starts it.
         if (videoPlayer == null || m_WasPlayed)
         {
             Run();
@@ -180,7 +180,7 @@ public class VideoPlayerNode : WorldBuilder.Nodes.NodeBase
             return;
 
         videoPlayer.Stop();
-
+        m_WasPlayed = false;
 
     }
 

@@ -38,7 +38,7 @@ namespace WorldBuilder.Nodes.Tests
         {
             Assert.True(Wired(VarType.Int, Int(3)).GetBool());
             Assert.False(Wired(VarType.Int, Int(0)).GetBool());
-            Assert.True(Wired(VarType.Bool, Float(0)).GetBool());
+            Assert.False(Wired(VarType.Bool, Int(0)).GetBool());
             Assert.Equal(-2, Wired(VarType.Float, Float(-2.9f)).GetInt());
             Assert.Equal(2, Wired(VarType.Int, Float(2.9f)).GetInt());
             Assert.Equal(3f, Wired(VarType.Float, Int(3)).GetFloat());

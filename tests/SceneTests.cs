@@ -69,6 +69,7 @@ namespace WorldBuilder.Nodes.Tests
             var delay = graph.Add("Delay", 3, 1);
             graph.Update(delay);
             graph.Wire(graph.Float(0.5f), 0, delay, 1);
+            graph.Wire(graph.Bool(true), 0, delay, 2);
             graph.Wire(delay, 0, player, 1);
             graph.Wire(graph.SceneObject(speaker), 1, player, 4);
 
@@ -78,6 +79,10 @@ namespace WorldBuilder.Nodes.Tests
 
             graph.Frames(1, 0.25f);
             Assert.False(graph.BoolOf(player, 1));
+
+            // Stop lets the next Play start the clip again.
+            graph.Frames(1, 0.25f);
+            Assert.True(graph.BoolOf(player, 1));
         }
 
         [Fact]
@@ -97,6 +102,12 @@ namespace WorldBuilder.Nodes.Tests
 
             Assert.True(graph.BoolOf(player, 1));
             Assert.Equal(3, video.time);
+
+            // Stop lets the next Play start the video again.
+            graph.Tree.FindInput(player.Inputs[1].Identity).ExcuteRunAction();
+            Assert.False(graph.BoolOf(player, 1));
+            graph.Frames(1);
+            Assert.True(graph.BoolOf(player, 1));
         }
 
         [Fact]
@@ -179,6 +190,10 @@ namespace WorldBuilder.Nodes.Tests
             graph.Update(setter);
             graph.Wire(getter, 2, setter, 2);
             graph.Wire(graph.Bool(false), 0, setter, 7);
+            // A setter switched to another object by its object input reads that object.
+            var switched = graph.SceneObject(target, NodeBase.VarMode.setter);
+            graph.Update(switched);
+            graph.Wire(getter, 1, switched, 1);
 
             graph.Load().Frames(1);
 
@@ -188,6 +203,7 @@ namespace WorldBuilder.Nodes.Tests
             Assert.True(graph.BoolOf(getter, 7));
             Assert.Equal(new Vector3(1, 2, 3), target.transform.position);
             Assert.False(targetVisibility.IsVisible);
+            Assert.True(graph.BoolOf(switched, 7));
         }
 
         [Fact]

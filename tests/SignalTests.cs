@@ -29,11 +29,25 @@ namespace WorldBuilder.Nodes.Tests
             graph.Wire(changed, 1, logOld, 1);
             graph.Wire(logOld, 0, logNew, 0);
             graph.Wire(changed, 2, logNew, 1);
+            var text = new StringSignal();
+            var textGuid = Guid.NewGuid();
+            SignalsManager.Instance.Register(textGuid, text);
+            var textChanged = graph.Add("String Signal Event", 0, 3, textGuid.ToString());
 
             graph.Load().Frames(2);
 
             Assert.Equal(5, signal.Value);
             Assert.Equal(new[] { "2", "5" }, graph.LogLines);
+
+            // A deleted event node no longer hears its signal.
+            var intEvent = graph.Node(changed);
+            var textEvent = graph.Node(textChanged);
+            intEvent.DestroyNode();
+            textEvent.DestroyNode();
+            signal.ChangeValue(9);
+            text.ChangeValue("late");
+            Assert.Equal(5, ((IntOutput)intEvent.Outputs[2]).IntValue);
+            Assert.Equal("", ((StringOutput)textEvent.Outputs[2]).StringValue);
         }
 
         [Fact]
@@ -70,6 +84,11 @@ namespace WorldBuilder.Nodes.Tests
             var flag = graph.Bool(true);
             var text = graph.Text("words");
             var colour = graph.Color(new Color(0.5f, 0.25f, 0, 1));
+            // A float or bool saved as a setter keeps its input and the link to it.
+            var floatSetter = graph.Add("Literal Float", 1, 0, varMode: NodeBase.VarMode.setter);
+            graph.Wire(number, 0, floatSetter, 0);
+            var boolSetter = graph.Add("Literal Boolean", 1, 0, varMode: NodeBase.VarMode.setter);
+            graph.Wire(flag, 0, boolSetter, 0);
 
             graph.Load();
 
@@ -81,6 +100,8 @@ namespace WorldBuilder.Nodes.Tests
             Assert.True(graph.BoolOf(flag, 0));
             Assert.Equal("words", ((StringOutput)graph.Output(text, 0)).StringValue);
             Assert.Equal(new Color(0.5f, 0.25f, 0, 1), ((ColorOutput)graph.Output(colour, 0)).ColorValue);
+            Assert.Equal(1.5f, graph.Tree.FindInput(floatSetter.Inputs[0].Identity).GetFloat());
+            Assert.True(graph.Tree.FindInput(boolSetter.Inputs[0].Identity).GetBool());
         }
     }
 }

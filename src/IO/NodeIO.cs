@@ -101,8 +101,8 @@ namespace WorldBuilder.Nodes.IO
                             }
                         }
                         // A Bool input connected to something other than a BoolOutput reads as
-                        // true, not false.
-                        return true;
+                        // false.
+                        break;
                     case NodeFactory.VarType.Int:
                         if (HasValidConnection())
                         {
